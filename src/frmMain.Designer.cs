@@ -36,8 +36,10 @@ namespace G19PerfMon
             this.ClientSize = new System.Drawing.Size(275, 89);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "frmMain";
+            this.ShowInTaskbar = false;
             this.Text = "G19 Perf Mon Form";
             this.Load += new System.EventHandler(this.Form1_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
             this.ResumeLayout(false);
         }
 

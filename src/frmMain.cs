@@ -69,7 +69,7 @@ namespace G19PerfMon
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            if (DMcLgLCD.LcdInit() != 0) { MessageBox.Show("Error: The G-keyboard was not detected. The application will not close.", "Hardware not found.", MessageBoxButtons.OK, MessageBoxIcon.Error); Close(); return; }
+            if (DMcLgLCD.LcdInit() != 0) { MessageBox.Show("Error: The G-keyboard was not detected. The application will now close.", "Hardware not found.", MessageBoxButtons.OK, MessageBoxIcon.Error); Close(); return; }
 
             SettingsMgr.Instance.Load();
             // On first run the flag is cleared and saved before autostart is enabled. Any failure
@@ -164,7 +164,7 @@ namespace G19PerfMon
         /// </summary>
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
-            LCD.Dispose();
+            if (LCD != null) LCD.Dispose();
             DMcLgLCD.LcdClose(device);
             DMcLgLCD.LcdDisconnect(connection);
             DMcLgLCD.LcdDeInit();
