@@ -15,7 +15,7 @@ namespace G19PerfMon
 
     public enum lgLcdDeviceFamilyType { Monochrome = 1, QVGA = 2 }
     public enum lgLcdBmpFormat { Mono = 1, QVGA = 2 }
-    public enum lgLcdForegroundParameter { Background = 0, Foreground = 1 }
+    public enum lgLcdForegroundParameter { Foreground = 1 }
     public enum lgLcdButtonConstants : uint { LGLCDBUTTON_BUTTON0 = 1, LGLCDBUTTON_BUTTON1 = 2, LGLCDBUTTON_BUTTON2 = 4 }
 
     public static class DMcLgLCD
