@@ -59,6 +59,9 @@ namespace G19PerfMon
 
         public frmMain() { InitializeComponent(); }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
+
         #region IDisposable
 
         protected override void Dispose(bool disposing) { if (disposing && (components != null)) components.Dispose(); base.Dispose(disposing); }
@@ -235,9 +238,11 @@ namespace G19PerfMon
                 g.DrawLine(CpuGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr - 1].CPUPerc / HeightDivider), new Point((loop_arr) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr].CPUPerc / HeightDivider));
             }
 
-            if (deviceType == (int)lgLcdDeviceFamilyType.Monochrome) DMcLgLCD.LcdUpdateBitmap(device, LCD.GetHbitmap(), (int)lgLcdBmpFormat.Mono);
-            else DMcLgLCD.LcdUpdateBitmap(device, LCD.GetHbitmap(), (int)lgLcdBmpFormat.QVGA);
-            drawFont.Dispose(); g.Dispose();
+            IntPtr hBitmap = LCD.GetHbitmap();
+            if (deviceType == (int)lgLcdDeviceFamilyType.Monochrome) DMcLgLCD.LcdUpdateBitmap(device, hBitmap, (int)lgLcdBmpFormat.Mono);
+            else DMcLgLCD.LcdUpdateBitmap(device, hBitmap, (int)lgLcdBmpFormat.QVGA);
+            DeleteObject(hBitmap);
+            GradCol.Dispose(); drawFont.Dispose(); g.Dispose();
         }
 
         private void timRefresh_Tick(object sender, EventArgs e)

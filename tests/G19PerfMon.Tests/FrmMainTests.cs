@@ -124,6 +124,12 @@ namespace G19PerfMon.Tests
             Color gradient = lcd.GetPixel(319, 120);
             Assert.True(gradient.R > 0 && gradient.B > 0 && gradient.G == 0, gradient.ToString());
             Assert.Equal(Color.Black.ToArgb(), lcd.GetPixel(319, 150).ToArgb());
+
+            // Each frame's bitmap handle (320x240x4 bytes) is freed once the device has it.
+            long before = Process.GetCurrentProcess().WorkingSet64;
+            for (int frame = 0; frame < 300; frame++) Call("Render");
+            long grown = Process.GetCurrentProcess().WorkingSet64 - before;
+            Assert.True(grown < 30 << 20, $"{grown >> 20} MB more after 300 frames");
         }
 
         [Fact]
