@@ -38,8 +38,8 @@ namespace G19PerfMon
             this.Name = "frmMain";
             this.ShowInTaskbar = false;
             this.Text = "G19 Perf Mon Form";
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.Load += new System.EventHandler(this.frmMain_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmMain_FormClosing);
             this.ResumeLayout(false);
         }
 

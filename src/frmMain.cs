@@ -70,7 +70,7 @@ namespace G19PerfMon
 
         public void ApplyConfig(int timerInterval) { timRefresh.Interval = timerInterval; }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
             if (DMcLgLCD.LcdInit() != 0) { MessageBox.Show("Error: The G-keyboard was not detected. The application will now close.", "Hardware not found.", MessageBoxButtons.OK, MessageBoxIcon.Error); Close(); return; }
 
@@ -165,7 +165,7 @@ namespace G19PerfMon
         /// Resources are released in reverse order of setup: the bitmap, then the device, the
         /// connection and finally the library itself.
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (LCD != null) LCD.Dispose();
             DMcLgLCD.LcdClose(device);

@@ -19,7 +19,7 @@ namespace G19PerfMon.Tests
     /// </summary>
     public class FrmMainTests : IDisposable
     {
-        // Under the test runner the test host is the executable, so Form1_Load looks beside it.
+        // Under the test runner the test host is the executable, so frmMain_Load looks beside it.
         static readonly string ShotFolder = Path.Combine(Application.StartupPath, "LCD Shots");
         readonly frmMain Form = new frmMain();
 
