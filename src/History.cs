@@ -74,8 +74,7 @@ namespace G19PerfMon
         public void AddItem(int cpuPerc, int ramPerc)
         {
             Items.RemoveAt(0);
-            var obj = new HistoryObj(cpuPerc, ramPerc, DateTime.Now);
-            Items.Add(obj);
+            Items.Add(new HistoryObj(cpuPerc, ramPerc, DateTime.Now));
            
         }
 

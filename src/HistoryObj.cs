@@ -8,8 +8,7 @@ namespace G19PerfMon
         {
             get
             {
-                var result = new HistoryObj(0, 0, DateTime.Now);
-                return result;
+                return new HistoryObj(0, 0, DateTime.Now);
             }
         }
 

@@ -118,7 +118,7 @@ namespace G19PerfMon
         {
             GetCPUUsage = CPUCounter.NextValue();
             GetAvailableRAMInMB = RAMCounter.NextValue();
-            RamUsedPerc = (int)(((float)UsedRAM / (float)TotalPhysicialRAM) * 100);
+            RamUsedPerc = (int)(((float)UsedRAM / TotalPhysicialRAM) * 100);
             this.History.AddItem((int)GetCPUUsage, RamUsedPerc);
 
             if (History.SelHistoryIdx > -1)

@@ -23,9 +23,8 @@ namespace G19PerfMon
         public string GetActiveWindowTitle()
         {
             const int nChars = 256;
-            IntPtr handle = IntPtr.Zero;
             StringBuilder Buff = new StringBuilder(nChars);
-            handle = GetForegroundWindow();
+            IntPtr handle = GetForegroundWindow();
 
             // At most 255 characters plus the terminator are copied. The method returns null when
             // the window has no title text, and Render prints that as an empty title.

@@ -234,8 +234,8 @@ namespace G19PerfMon
             // entries. Index 0 is drawn at the left edge.
             for (int loop_arr = 1; loop_arr < 40; loop_arr++)
             {
-                g.DrawLine(RamGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr - 1].RAMPerc / HeightDivider), new Point((loop_arr) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr].RAMPerc / HeightDivider));
-                g.DrawLine(CpuGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr - 1].CPUPerc / HeightDivider), new Point((loop_arr) * StepWidthX, GraphLocBot - (int)PCStats.Instance.History.Items[loop_arr].CPUPerc / HeightDivider));
+                g.DrawLine(RamGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr - 1].RAMPerc / HeightDivider), new Point(loop_arr * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr].RAMPerc / HeightDivider));
+                g.DrawLine(CpuGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr - 1].CPUPerc / HeightDivider), new Point(loop_arr * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr].CPUPerc / HeightDivider));
             }
 
             IntPtr hBitmap = LCD.GetHbitmap();
