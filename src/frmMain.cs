@@ -122,7 +122,7 @@ namespace G19PerfMon
                 }
                 else
                 {
-                    LCD = new Bitmap(320, 240);
+                    LCD = new Bitmap(ScreenRect.Width, ScreenRect.Height);
                     Graphics g = Graphics.FromImage(LCD); g.Clear(Color.White); g.Dispose();
                     DMcLgLCD.LcdUpdateBitmap(device, LCD.GetHbitmap(), (int)lgLcdBmpFormat.QVGA);
                     DMcLgLCD.LcdSetAsLCDForegroundApp(device, (int)lgLcdForegroundParameter.Foreground);
@@ -215,11 +215,11 @@ namespace G19PerfMon
 
             // The black graph area runs from y 139 to the bottom edge. The four marker lines sit
             // at y 240, 215, 190 and 165, which are 0, 25, 50 and 75 percent.
-            g.FillRectangle(Brushes.Black, new Rectangle(0, 139, 320, 101));
+            g.FillRectangle(Brushes.Black, new Rectangle(0, 139, ScreenRect.Width, 101));
             for (int loop_line = 0; loop_line < 4; loop_line++)
             {
                 int ItemHeight = GraphLocBot - (loop_line * 25);
-                g.DrawLine(MarkersGraphPen, new Point(0, ItemHeight), new Point(320, ItemHeight));
+                g.DrawLine(MarkersGraphPen, new Point(0, ItemHeight), new Point(ScreenRect.Width, ItemHeight));
             }
 
             // When a history item is selected, a vertical marker at index × 8 pixels and a text
@@ -232,7 +232,7 @@ namespace G19PerfMon
 
             // Adjacent samples are joined pairwise, so History.Items must hold at least 40
             // entries. Index 0 is drawn at the left edge.
-            for (int loop_arr = 1; loop_arr < 40; loop_arr++)
+            for (int loop_arr = 1; loop_arr < History.HistoryCnt; loop_arr++)
             {
                 g.DrawLine(RamGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr - 1].RAMPerc / HeightDivider), new Point(loop_arr * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr].RAMPerc / HeightDivider));
                 g.DrawLine(CpuGraphPen, new Point((loop_arr - 1) * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr - 1].CPUPerc / HeightDivider), new Point(loop_arr * StepWidthX, GraphLocBot - PCStats.Instance.History.Items[loop_arr].CPUPerc / HeightDivider));
