@@ -23,29 +23,29 @@ namespace G19PerfMon
         private PerformanceCounter CPUCounter;
         private PerformanceCounter RAMCounter;
 
-        private float m_GetCPUUsage;
-        public float GetCPUUsage
+        private float m_CPUUsage;
+        public float CPUUsage
         {
             get
             {
-                return m_GetCPUUsage;
+                return m_CPUUsage;
             }
             private set
             {
-                m_GetCPUUsage = value;
+                m_CPUUsage = value;
             }
         }
 
-        private float m_GetAvailableRAMInMB;
-        public float GetAvailableRAMInMB
+        private float m_AvailableRAMInMB;
+        public float AvailableRAMInMB
         {
             get
             {
-                return m_GetAvailableRAMInMB;
+                return m_AvailableRAMInMB;
             }
             private set
             {
-                m_GetAvailableRAMInMB = value;
+                m_AvailableRAMInMB = value;
                 UsedRAM = TotalPhysicialRAM - (int)value;
             }
         }
@@ -116,10 +116,10 @@ namespace G19PerfMon
 
         public void Update()
         {
-            GetCPUUsage = CPUCounter.NextValue();
-            GetAvailableRAMInMB = RAMCounter.NextValue();
+            CPUUsage = CPUCounter.NextValue();
+            AvailableRAMInMB = RAMCounter.NextValue();
             RamUsedPerc = (int)(((float)UsedRAM / TotalPhysicialRAM) * 100);
-            this.History.AddItem((int)GetCPUUsage, RamUsedPerc);
+            this.History.AddItem((int)CPUUsage, RamUsedPerc);
 
             if (History.SelHistoryIdx > -1)
                 History.Previous();

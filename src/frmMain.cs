@@ -198,7 +198,7 @@ namespace G19PerfMon
             if (deviceType == (int)lgLcdDeviceFamilyType.Monochrome) drawFont = new Font("Arial", 5, FontStyle.Regular);
             else drawFont = new Font("Arial", 12, FontStyle.Regular);
 
-            int CPUUsage = (int)PCStats.Instance.GetCPUUsage;
+            int CPUUsage = (int)PCStats.Instance.CPUUsage;
             Brush CPUColBrush = GetColorBrush(CPUUsage);
             Brush RamColBrush = GetColorBrush(PCStats.Instance.RamUsedPerc);
 
@@ -209,7 +209,7 @@ namespace G19PerfMon
             g.FillRectangle(CPUColBrush, new Rectangle(0, 0, CPUUsage * 3, 20));
             g.DrawString($"CPU: {CPUUsage}%", drawFont, SystemBrushes.WindowText, 0, 0);
             g.FillRectangle(RamColBrush, new Rectangle(0, 20, PCStats.Instance.RamUsedPerc * 3, 20));
-            g.DrawString($"P-RAM {PCStats.Instance.TotalPhysicialRAM - PCStats.Instance.GetAvailableRAMInMB}/{PCStats.Instance.TotalPhysicialRAM} ({PCStats.Instance.RamUsedPerc}%)", drawFont, SystemBrushes.WindowText, 0, 20);
+            g.DrawString($"P-RAM {PCStats.Instance.TotalPhysicialRAM - PCStats.Instance.AvailableRAMInMB}/{PCStats.Instance.TotalPhysicialRAM} ({PCStats.Instance.RamUsedPerc}%)", drawFont, SystemBrushes.WindowText, 0, 20);
             g.DrawString($"# of Processes: {PCStats.Instance.GetProcessCnt()}", drawFont, SystemBrushes.WindowText, 0, 40);
             g.DrawString($"Active: {ProcesInfo.Instance.GetActiveWindowTitle()}", drawFont, SystemBrushes.WindowText, 0, 60);
 

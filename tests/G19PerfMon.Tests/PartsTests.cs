@@ -65,7 +65,7 @@ namespace G19PerfMon.Tests
 
             stats.Update();
 
-            Assert.Equal(stats.TotalPhysicialRAM - (int)stats.GetAvailableRAMInMB, stats.UsedRAM);
+            Assert.Equal(stats.TotalPhysicialRAM - (int)stats.AvailableRAMInMB, stats.UsedRAM);
             Assert.Equal((int)((float)stats.UsedRAM / stats.TotalPhysicialRAM * 100), stats.RamUsedPerc);
             Assert.InRange(stats.RamUsedPerc, 0, 99);
             Assert.Equal(40, stats.History.Items.Count);
